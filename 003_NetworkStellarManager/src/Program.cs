@@ -7,7 +7,7 @@ using NetworkStellarManager.Services;
 
 class Program
 {
-    static void t(string[] args)
+    static void Main(string[] args)
     {
         var builder = WebApplication.CreateBuilder(args);
 

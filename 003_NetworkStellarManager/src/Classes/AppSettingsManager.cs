@@ -60,6 +60,7 @@ namespace NetworkStellarManager.Classes
             public Logging                 Logging    { get; set; }
             public CredentialsMaster       Master     { get; set; }
             public CredentialsConsultant   Consultant { get; set; }
+            [JsonProperty("QueryUser")]
             public CredentialsQueryUser    QueryUser1 { get; set; }
             public CredentialsIntegrator   Integrator { get; set; }
         }

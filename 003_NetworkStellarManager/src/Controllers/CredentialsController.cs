@@ -77,7 +77,7 @@ namespace NetworkStellarManager.Controllers
         }
 
         [HttpPost]
-        [Route("[action]", Name = "Enabled")]
+        [Route("Enabled", Name = "Enabled")]
         [Produces("application/json")]
         public async Task<IActionResult> SLM_Enabled([FromBody] Encrypted data)
         {

@@ -1,7 +1,6 @@
 using NetworkStellarManager.Interfaces;
 using NetworkStellarManager.Utils.Enums;
 using NetworkStellarManager.Classes;
-using NetworkStellarManager.Utils.Utilities;
 using NetworkStellarManager.Models.DTO;
 using System.Threading.Tasks;
 using NetworkStellarManager.Models.AdvantageData;

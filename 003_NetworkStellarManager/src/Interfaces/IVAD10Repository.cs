@@ -1,0 +1,10 @@
+using NetworkStellarManager.Models.DTO;
+
+namespace NetworkStellarManager.Interfaces
+{
+    public interface IVAD10Repository
+    {
+        Task<bool> GetCredentials(CredentialsDTO Credentials);
+        Task<bool> UpdateCredentials(CredentialsDTO Credentials);
+    }
+}

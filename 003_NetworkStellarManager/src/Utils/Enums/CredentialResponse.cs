@@ -1,0 +1,9 @@
+namespace NetworkStellarManager.Utils.Enums
+{
+    public enum CredentialResponse
+    {
+        LoginSuccess,
+        InvalidLogin,
+        LoginNotExist
+    }
+}
