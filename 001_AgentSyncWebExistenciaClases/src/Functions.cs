@@ -5,9 +5,9 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using AgentSyncWebExistencia.Properties;
+using galriNor.Properties;
 using Microsoft.CSharp.RuntimeBinder;
-using SyncTool;
+using galriNor;
 
 namespace AgentSyncWebExistencia.Clases
 {
@@ -941,17 +941,7 @@ namespace AgentSyncWebExistencia.Clases
         {
             try
             {
-                Type objType = null;
-
-                if (pServerName.Trim().Length == 0)
-                {
-                    objType = Type.GetTypeFromProgID(pClass, true);
-                }
-                else
-                {
-                    objType = Type.GetTypeFromProgID(pClass, pServerName, true);
-                }
-                object obj = Activator.CreateInstance(objType);
+                object obj = Microsoft.VisualBasic.Interaction.CreateObject(pClass, pServerName);
                 return obj;
             }
             catch (Exception exc)

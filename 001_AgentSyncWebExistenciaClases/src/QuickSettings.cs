@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.Reflection;
+using Properties = galriNor.Properties;
 
 namespace AgentSyncWebExistencia.Clases
 {

@@ -2,6 +2,7 @@ using System;
 using System.Configuration;
 using System.Data.SqlClient;
 using System.Windows.Forms;
+using Properties = galriNor.Properties;
 
 namespace AgentSyncWebExistencia.Clases
 {

@@ -36,7 +36,7 @@ namespace galriNor
         public static string InstanceName = null;
         public static string SQLPort = null;
 
-        public static object gObjSLM = null;
+        public static dynamic gObjSLM = null;
 
         public static double SLM_ServiceVersion = 0.0;
         public static string SLM_Host = string.Empty;

@@ -19,6 +19,7 @@ using System.Xml.XPath;
 using Microsoft.VisualBasic;
 using System.Reflection;
 using System.Drawing;
+using AgentSyncWebExistencia.Clases;
 
 namespace galriNor.Clases
 {
@@ -737,19 +738,8 @@ namespace galriNor.Clases
         {
             try
             {
-                Type tmpType = null;
-
-                // A blank server name uses the local registration. pServerName must not be null.
-                if (pServerName.Trim().Length == 0)
-                {
-                    tmpType = Type.GetTypeFromProgID(pClass, true);
-                }
-                else
-                {
-                    tmpType = Type.GetTypeFromProgID(pClass, pServerName, true);
-                }
-
-                dynamic NewObject = Activator.CreateInstance(tmpType);
+                // A blank server name uses the local registration.
+                dynamic NewObject = Interaction.CreateObject(pClass, pServerName);
 
                 return NewObject;
             }

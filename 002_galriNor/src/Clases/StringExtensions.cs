@@ -8,6 +8,7 @@ using System.Text;
 using System.Windows.Forms;
 using Microsoft.VisualBasic;
 using galriNor.Properties;
+using AgentSyncWebExistencia.Clases;
 
 namespace galriNor.Clases
 {
@@ -171,6 +172,11 @@ namespace galriNor.Clases
 		public static string VBFormat(this string Text, string pFormat)
 		{
 			return Strings.Format(Text, pFormat);
+		}
+
+		public static bool IsNull(this object Value)
+		{
+			return Value == null;
 		}
 	}
 }
