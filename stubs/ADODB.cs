@@ -15,7 +15,7 @@ namespace ADODB
     public enum CursorTypeEnum { adOpenUnspecified = -1, adOpenForwardOnly = 0, adOpenKeyset = 1, adOpenDynamic = 2, adOpenStatic = 3 }
     public enum LockTypeEnum { adLockUnspecified = -1, adLockReadOnly = 1, adLockPessimistic = 2, adLockOptimistic = 3, adLockBatchOptimistic = 4 }
     public enum CursorLocationEnum { adUseNone = 1, adUseServer = 2, adUseClient = 3 }
-    public enum DataTypeEnum { adInteger = 3, adDate = 7, adVarWChar = 202 }
+    public enum DataTypeEnum { adDate = 7, adVarWChar = 202 }
     public enum ParameterDirectionEnum { adParamInput = 1 }
 
     public class Connection

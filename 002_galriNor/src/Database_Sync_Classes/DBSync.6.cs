@@ -438,6 +438,15 @@ namespace galriNor.Database_Sync_Classes
                 }
 
                 //Lectura de Ventas y Devoluciones del Día
+                mEtapa = "Leyendo ventas y devoluciones del día.";
+                ADODB.Command mCmd = new ADODB.Command();
+                mCmd.ActiveConnection = mCnLocal;
+                mCmd.CommandText = "SELECT * FROM " + Program.Srv_Remote_BD_POS + ".DBO.MA_PAGOS DOCS WHERE DOCS.c_Sucursal = ? AND CAST(DOCS.f_Fecha AS DATE) = ? ";
+                mCmd.Parameters.Append(mCmd.CreateParameter("CodLocalidad", DataTypeEnum.adVarWChar, ParameterDirectionEnum.adParamInput, 50, CodLocalidadOper));
+                mCmd.Parameters.Append(mCmd.CreateParameter("Fecha", DataTypeEnum.adDate, ParameterDirectionEnum.adParamInput, 0, mFechaOper.Date));
+                object mParametros = Type.Missing;
+                mRs = mCmd.Execute(out lRGA, ref mParametros, -1);
+
                 mEtapa = "Armando Nodo Raiz del XML [data]";
                 // storeName is SAP_CodLocalidad when that setting is a specific code. With "*",
                 // the POS store code is used instead.
