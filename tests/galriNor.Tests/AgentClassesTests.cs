@@ -43,7 +43,6 @@ namespace galriNor.Tests
                 QuickSettings.FilePath = Path.Combine(agent.Folder, "Stellar.Config");
                 try
                 {
-                    File.AppendAllText(QuickSettings.FilePath, "[Stellar]\nRemote_BD_POS_Otro=X\n");
                     File.WriteAllText(QuickSettings.FilePath, File.ReadAllText(QuickSettings.FilePath).Replace("Remote_BD_POS=VAD20\n", ""));
                     Functions.LoadSettings();
 
@@ -139,15 +138,11 @@ namespace galriNor.Tests
             {
                 string backup = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "galriNor.db");
                 File.Delete(backup);
-                using (var db = new System.Data.SQLite.SQLiteConnection("Data Source=" + backup))
-                {
-                    db.Open();
-                    new System.Data.SQLite.SQLiteCommand(File.ReadAllText(AgentRun.StandInSql).Substring(File.ReadAllText(AgentRun.StandInSql).IndexOf("CREATE TABLE TMP_CONTROL")), db).ExecuteNonQuery();
-                    new System.Data.SQLite.SQLiteCommand("INSERT INTO TMP_CONTROL_ENVIO_STELLAR_SAP (Origen, CodLocalidad, Concepto, FechaCierre, CorrelativoCierre, XMLEnviado) VALUES " +
-                        "('FOOD', '01', 'VEN_DEV_CIERRE_DIARIO', '2024-03-05 00:00:00', '0000000007', '<data/>'), " +
-                        "('FOOD', '01', 'VEN_DEV_CIERRE_DIARIO', '2024-03-05 00:00:00', '0000000008', '<data/>'), " +
-                        "('FOOD', '02', 'VEN_DEV_CIERRE_DIARIO', '2024-03-06 00:00:00', '0000000009', '<data/>')", db).ExecuteNonQuery();
-                }
+                agent.Database(backup, "CREATE TABLE TMP_CONTROL_ENVIO_STELLAR_SAP (Origen TEXT, CodLocalidad TEXT, Concepto TEXT, CorrelativoDocumento TEXT, FechaCierre TEXT, CorrelativoCierre TEXT, ProcesadoEn TIMESTAMP, XMLEnviado TEXT, XMLDebug TEXT); " +
+                    "INSERT INTO TMP_CONTROL_ENVIO_STELLAR_SAP (Origen, CodLocalidad, Concepto, FechaCierre, CorrelativoCierre, XMLEnviado) VALUES " +
+                    "('FOOD', '01', 'VEN_DEV_CIERRE_DIARIO', '2024-03-05 00:00:00', '0000000007', '<data/>'), " +
+                    "('FOOD', '01', 'VEN_DEV_CIERRE_DIARIO', '2024-03-05 00:00:00', '0000000008', '<data/>'), " +
+                    "('FOOD', '02', 'VEN_DEV_CIERRE_DIARIO', '2024-03-06 00:00:00', '0000000009', '<data/>')");
                 Program.mCnLocal = Open(agent);
 
                 RunPrivate("VerificarSincronizacionVentasFOOD_EnRespaldoLocal");
@@ -155,11 +150,7 @@ namespace galriNor.Tests
 
                 Assert.Equal(2L, agent.Database("VAD10.db", "SELECT COUNT(*) FROM TMP_CONTROL_ENVIO_STELLAR_SAP WHERE Origen = 'FOOD'"));
                 Assert.Equal("0000000007", agent.Database("VAD10.db", "SELECT CorrelativoCierre FROM TMP_CONTROL_ENVIO_STELLAR_SAP WHERE CodLocalidad = '01' AND FechaCierre = '20240305'"));
-                using (var db = new System.Data.SQLite.SQLiteConnection("Data Source=" + backup))
-                {
-                    db.Open();
-                    Assert.Equal(0L, new System.Data.SQLite.SQLiteCommand("SELECT COUNT(*) FROM TMP_CONTROL_ENVIO_STELLAR_SAP", db).ExecuteScalar());
-                }
+                Assert.Equal(0L, agent.Database(backup, "SELECT COUNT(*) FROM TMP_CONTROL_ENVIO_STELLAR_SAP"));
             }
         }
 
