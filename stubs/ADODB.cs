@@ -12,9 +12,9 @@ using System.Runtime.InteropServices;
 namespace ADODB
 {
     public enum ObjectStateEnum { adStateClosed = 0, adStateOpen = 1 }
-    public enum CursorTypeEnum { adOpenUnspecified = -1, adOpenForwardOnly = 0, adOpenKeyset = 1, adOpenDynamic = 2, adOpenStatic = 3 }
-    public enum LockTypeEnum { adLockUnspecified = -1, adLockReadOnly = 1, adLockPessimistic = 2, adLockOptimistic = 3, adLockBatchOptimistic = 4 }
-    public enum CursorLocationEnum { adUseNone = 1, adUseServer = 2, adUseClient = 3 }
+    public enum CursorTypeEnum { adOpenForwardOnly = 0, adOpenStatic = 3 }
+    public enum LockTypeEnum { adLockReadOnly = 1, adLockPessimistic = 2, adLockOptimistic = 3 }
+    public enum CursorLocationEnum { adUseServer = 2 }
     public enum DataTypeEnum { adDate = 7, adVarWChar = 202 }
     public enum ParameterDirectionEnum { adParamInput = 1 }
 
@@ -106,9 +106,6 @@ namespace ADODB
 
     public interface _Recordset
     {
-        bool EOF { get; }
-        bool BOF { get; }
-        Fields Fields { get; }
     }
 
     public class Recordset : _Recordset
@@ -132,8 +129,7 @@ namespace ADODB
             }
         }
 
-        public void Open(object Source, object ActiveConnection, CursorTypeEnum CursorType = CursorTypeEnum.adOpenUnspecified,
-                         LockTypeEnum LockType = LockTypeEnum.adLockUnspecified, int Options = -1)
+        public void Open(object Source, object ActiveConnection, CursorTypeEnum CursorType, LockTypeEnum LockType, int Options = -1)
         {
             var connection = (Connection)ActiveConnection;
             Adapter = new SQLiteDataAdapter(connection.NewCommand(Source.ToString()));
