@@ -87,7 +87,7 @@ namespace NetworkStellarManager.Tests
         [Theory]
         [InlineData("GetLogin")]
         [InlineData("SetLogin")]
-        [InlineData("Enabled")]
+        [InlineData("SLM_Enabled")]
         public async Task An_empty_payload_or_request_answers_500(string action)
         {
             var (status, answer) = await Post(action, null);
@@ -99,9 +99,9 @@ namespace NetworkStellarManager.Tests
         }
 
         [Fact]
-        public async Task Enabled_answers_the_version_of_the_service_assembly()
+        public async Task SLM_Enabled_answers_the_version_of_the_service_assembly()
         {
-            var (status, answer) = await Post("Enabled", new { AppName = "agente" });
+            var (status, answer) = await Post("SLM_Enabled", new { AppName = "agente" });
             Assert.Equal(HttpStatusCode.OK, status);
             Assert.Equal("00", (string)answer["Code"]);
             Assert.Equal("1.0.0", (string)answer["Data"]["Version"]);

@@ -77,7 +77,7 @@ namespace NetworkStellarManager.Controllers
         }
 
         [HttpPost]
-        [Route("Enabled", Name = "Enabled")]
+        [Route("[action]", Name = "Enabled")]
         [Produces("application/json")]
         public async Task<IActionResult> SLM_Enabled([FromBody] Encrypted data)
         {
