@@ -49,6 +49,9 @@ namespace NetworkStellarManager.Tests
             var (setStatus, setAnswer) = await Post("SetLogin", new { Type = "QueryUser", Login = "consulta", Password = "clave-1" });
             Assert.Equal(HttpStatusCode.OK, setStatus);
             Assert.Equal("00", (string)setAnswer["Code"]);
+            JObject saved = JObject.Parse(File.ReadAllText(settingsPath));
+            Assert.NotNull(saved["Utils"]);
+            Assert.Equal("Warning", (string)saved["Logging"]["LogLevel"]["Microsoft.AspNetCore"]);
 
             JObject answer = null;
             for (int i = 0; i < 50; i++)   // the configuration reloads a moment after the file changes

@@ -51,6 +51,7 @@ namespace NetworkStellarManager.Classes
         public class LogLevel
         {
             public string Default { get; set; }
+            [JsonProperty("Microsoft.AspNetCore")]
             public string MicrosoftAspNetCore { get; set; }
         }
 
@@ -63,6 +64,10 @@ namespace NetworkStellarManager.Classes
             [JsonProperty("QueryUser")]
             public CredentialsQueryUser    QueryUser1 { get; set; }
             public CredentialsIntegrator   Integrator { get; set; }
+            // Sections not modelled above (Utils and any other) are kept as read, so saving
+            // does not drop them.
+            [JsonExtensionData]
+            public IDictionary<string, Newtonsoft.Json.Linq.JToken> Others { get; set; }
         }
     }
 }

@@ -31,7 +31,7 @@ namespace NetworkStellarManager.Repositories
             string LoginSQL     = Credentials.MasterLogin;
             string PasswordSQL  = Credentials.MasterPassword;
 
-            var result          = DatabaseInterface.SqlIUD(Query_Equipo, @$"Data Source = @" + Instance + "; Initial Catalog = " + DBName + "; User ID = " + LoginSQL + "; Password = " + PasswordSQL + ";Connection Timeout=36000;MultipleActiveResultSets=True");
+            var result          = DatabaseInterface.SqlIUD(Query_Equipo, @$"Data Source = " + Instance + "; Initial Catalog = " + DBName + "; User ID = " + LoginSQL + "; Password = " + PasswordSQL + ";Connection Timeout=36000;MultipleActiveResultSets=True");
             return result;
         }
 
@@ -42,18 +42,18 @@ namespace NetworkStellarManager.Repositories
             string Query_Equipo = $@"UPDATE ESTRUC_SIS 
                           SET
                             MasterLogin = '{EscapeSql(Credentials.MasterLogin)}',   
-                            MasterPassword = '{EscapeSql(Credentials.MasterLogin)}',   
-                            MasterPassword = '{EscapeSql(Credentials.QueryUser1)}',   
-                            MasterPassword = '{EscapeSql(Credentials.QueryPassword1)}',   
-                            MasterPassword = '{EscapeSql(Credentials.IntegratorUser)}',   
-                            MasterPassword = '{EscapeSql(Credentials.IntegratorPassword)}',   
+                            MasterPassword = '{EscapeSql(Credentials.MasterPassword)}',   
+                            QueryUser1 = '{EscapeSql(Credentials.QueryUser1)}',   
+                            QueryPassword1 = '{EscapeSql(Credentials.QueryPassword1)}',   
+                            IntegratorUser = '{EscapeSql(Credentials.IntegratorUser)}',   
+                            IntegratorPassword = '{EscapeSql(Credentials.IntegratorPassword)}'   
                         
                          WHERE Ser_sof ='{license}' ";  
 
             string LoginSQL     = Credentials.MasterLogin;
             string PasswordSQL  = Credentials.MasterPassword;
 
-            var result          = DatabaseInterface.SqlIUD(Query_Equipo, @$"Data Source = @" + Instance + "; Initial Catalog = " + DBName + "; User ID = " + LoginSQL + "; Password = " + PasswordSQL + ";Connection Timeout=36000;MultipleActiveResultSets=True");
+            var result          = DatabaseInterface.SqlIUD(Query_Equipo, @$"Data Source = " + Instance + "; Initial Catalog = " + DBName + "; User ID = " + LoginSQL + "; Password = " + PasswordSQL + ";Connection Timeout=36000;MultipleActiveResultSets=True");
             return result;
         }
 

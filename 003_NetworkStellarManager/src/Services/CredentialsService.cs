@@ -122,7 +122,7 @@ namespace NetworkStellarManager.Services
             ResponseData.Success.Data     = new VersionDTO()
             {
                 Version     = Version.ProductMajorPart + "." + Version.ProductMinorPart + "." + Version.ProductBuildPart,
-                Compilation = Version.ProductMajorPart*1000000 + Version.FileMinorPart*1000 + Version.FileBuildPart
+                Compilation = Version.ProductMajorPart*1000000 + Version.ProductMinorPart*1000 + Version.ProductBuildPart
             };
 
             return ("00", DataEncryption.EncryptTextADV(JsonConvert.SerializeObject(ResponseData.Success.GetMessage("00"), Formatting.Indented), DataEncryption.getKey()));
