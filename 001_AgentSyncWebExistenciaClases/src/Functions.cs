@@ -699,7 +699,7 @@ namespace AgentSyncWebExistencia.Clases
         public static string PeopleFriendlyFormattedSize(long Bytes)
         {
             if (!(Bytes > 0)) return "0|B";
-            if (Bytes > 1 && Bytes < 1000)
+            if (Bytes >= 1 && Bytes < 1000)
             {
                 return Bytes + "|B";
             }
@@ -919,10 +919,12 @@ namespace AgentSyncWebExistencia.Clases
                 var os = req.GetRequestStream();
                 os.Write(bytes, 0, bytes.Length);
                 os.Close();
-                var resp = req.GetResponse();
-                if (resp == null) return null;
-                var sr = new StreamReader(resp.GetResponseStream());
-                return sr.ReadToEnd().Trim();
+                using (var resp = req.GetResponse())
+                {
+                    if (resp == null) return null;
+                    using (var sr = new StreamReader(resp.GetResponseStream()))
+                        return sr.ReadToEnd().Trim();
+                }
             }
             catch (Exception exc)
             {

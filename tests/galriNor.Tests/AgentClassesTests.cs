@@ -132,6 +132,29 @@ namespace galriNor.Tests
         }
 
         [Fact]
+        public void ExisteTabla_answers_from_the_catalog_of_tables()
+        {
+            using (var agent = new AgentRun())
+            {
+                ADODB.Connection cn = Open(agent);
+                object rows;
+                cn.Execute("ATTACH DATABASE ':memory:' AS INFORMATION_SCHEMA", out rows);
+                cn.Execute("CREATE TABLE INFORMATION_SCHEMA.TABLES AS SELECT name AS Table_Name FROM main.sqlite_master WHERE type = 'table'", out rows);
+
+                Assert.True(Functions.ExisteTabla("MA_MONEDAS", ref cn));
+                Assert.False(Functions.ExisteTabla("NO_EXISTE", ref cn));
+                cn.Close();
+            }
+        }
+
+        [Fact]
+        public void A_null_database_field_takes_the_default_value()
+        {
+            Assert.Equal(0, Functions.isDBNull(DBNull.Value, 0));
+            Assert.Equal(5L, Functions.isDBNull(5L, 0));
+        }
+
+        [Fact]
         public void The_local_backup_is_replayed_into_the_server_table_once_per_store_day_and_removed()
         {
             using (var agent = new AgentRun())

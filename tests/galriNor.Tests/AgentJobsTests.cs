@@ -85,6 +85,18 @@ namespace galriNor.Tests
         }
 
         [Fact]
+        public void Mode_1_with_AutoProcessMasterData_hands_a_web_address_on_as_it_is()
+        {
+            using (var agent = new AgentRun().Set("Stellar", "AutoProcessMasterData", "1").Set("Stellar", "MasterData_ProcessURL", "http://localhost/procesar"))
+            {
+                var (exitCode, output) = agent.Run();
+
+                Assert.Equal(0, exitCode);
+                Assert.Contains("URL:\n\nhttp://localhost/procesar\n", output);
+            }
+        }
+
+        [Fact]
         public void Mode_2_takes_a_run_number_replays_the_backup_and_looks_for_pending_batches()
         {
             using (var agent = new AgentRun().Set("Stellar", "ModalidadAgente", "2"))

@@ -322,6 +322,7 @@ namespace galriNor.Clases
                 Settings.Default.Properties["FTP_Dir"].LoadValue("FTP", "Dir");
                 Settings.Default.Properties["FTP_UploadContentBaseDir"].LoadValue("FTP", "UploadContentBaseDir");
                 Settings.Default.Properties["FTP_ProcessURL"].LoadValue("FTP", "ProcessURL");
+                Settings.Default.Properties["FTP_HostKey"].LoadValue("FTP", "HostKey");
 
                 Console.WriteLine("Lectura de Settings Finalizada");
                 #endregion
@@ -621,7 +622,7 @@ namespace galriNor.Clases
             if (Bytes <= 0) return "0|B";
 
             //Directo a Bytes
-            if (Bytes > 1 && Bytes < 1000) return Bytes.ToString() + "|B";
+            if (Bytes >= 1 && Bytes < 1000) return Bytes.ToString() + "|B";
 
             //Se representavia en Bytes, pero se da el redondeo a KB
             if (Bytes >= 1000 && Bytes <= 1024) return "1|KB";
@@ -711,13 +712,13 @@ namespace galriNor.Clases
                 os.Write(bytes, 0, bytes.Length); //Push it out there
                 os.Close();
 
-                WebResponse resp = req.GetResponse();
+                using (WebResponse resp = req.GetResponse())
+                {
+                    if (resp == null) return null;
 
-                if (resp == null) return null;
-
-                System.IO.StreamReader sr = new System.IO.StreamReader(resp.GetResponseStream());
-
-                return sr.ReadToEnd().Trim();
+                    using (System.IO.StreamReader sr = new System.IO.StreamReader(resp.GetResponseStream()))
+                        return sr.ReadToEnd().Trim();
+                }
             }
             catch (Exception ex)
             {
@@ -844,9 +845,9 @@ namespace galriNor.Clases
             try
             {
                 // The table name has its quotes doubled to stay inside the literal. pBD is
-                // concatenated as-is. The selected column is spelled Tabla_Name; if the query
-                // fails, the empty catch makes the result false rather than an error.
-                sqlStr = "SELECT Tabla_Name FROM " + xBD + "INFORMATION_SCHEMA.TABLES WHERE Table_Name = '" + (pTabla ?? String.Empty).Replace("'", "''") + "'";
+                // concatenated as-is. If the query fails, the empty catch makes the result false
+                // rather than an error.
+                sqlStr = "SELECT Table_Name FROM " + xBD + "INFORMATION_SCHEMA.TABLES WHERE Table_Name = '" + (pTabla ?? String.Empty).Replace("'", "''") + "'";
                 RsCampos = pCn.Execute(sqlStr, out RowsAffected, -1);
                 // The result is true when the recordset holds at least one row. Any error,
                 // including a bad database name, yields false.
@@ -978,9 +979,8 @@ namespace galriNor.Clases
         /// <returns>Valor true si el campo es nulo y false en caso contrario.</returns>
         public static bool isDBNull(object pValue)
         {
-            // Only a CLR null counts here. DBNull.Value and ADO null variants are not null
-            // references and return false.
-            if (pValue == null)
+            // A CLR null and DBNull.Value, the form a null database field arrives in, both count.
+            if (pValue == null || pValue is DBNull)
                 return true;
             else
                 return false;

@@ -15,6 +15,7 @@ namespace galriNor.Database_Sync_Classes
         private static ADODB.Connection ConexionStellar(bool pADO = true)
         {
             ADODB.Connection cn1 = null;
+            bool SLMIntentado = false;
             
             // Each continue re-enters with freshly stored credentials; only the final break
             // leaves, so a successful Open also exits through it.
@@ -38,10 +39,11 @@ namespace galriNor.Database_Sync_Classes
                     {
                         galriNor.Clases.Functions.SQL_Host_Data(galriNor.Properties.Settings.Default.Stellar_SQLServerName);
 
-                        // The licensing service is tried first; the credential helper below is
-                        // used only if it fails or yields no usable login.
-                        if (Clases.Functions.Inicializar_SLM())
+                        // The licensing service is tried first, once; the credential helper below
+                        // is used if it fails, yields no usable login or its login is rejected too.
+                        if (!SLMIntentado && Clases.Functions.Inicializar_SLM())
                         {
+                            SLMIntentado = true;
                             Program.gObjSLM.SLM_Host = Program.SLM_Local_Host;
                             var proc = Program.gObjSLM.GetLogin(Application.ProductName, string.Empty, Properties.Settings.Default.Stellar_CodLocalidad, "Master", string.Empty, string.Empty);
                             if (proc)

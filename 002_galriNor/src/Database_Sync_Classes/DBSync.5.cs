@@ -223,6 +223,17 @@ namespace galriNor.Database_Sync_Classes
                         connInfo.Timeout = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(Properties.Settings.Default.FTP_ConnectionTimeout));
 
                     SftpCliente = new Renci.SshNet.SftpClient(connInfo);
+                    // The server's host key must match the SHA-256 fingerprint kept in [FTP] HostKey.
+                    // While that is empty, the first key seen is trusted and kept there.
+                    SftpCliente.HostKeyReceived += (sender, e) =>
+                    {
+                        if (Properties.Settings.Default.FTP_HostKey.isUndefined())
+                        {
+                            Properties.Settings.Default.FTP_HostKey = e.FingerPrintSHA256;
+                            Properties.Settings.Default.PropertyValues["FTP_HostKey"].KeepValue();
+                        }
+                        e.CanTrust = e.FingerPrintSHA256.Equals(Properties.Settings.Default.FTP_HostKey);
+                    };
                     SftpCliente.Connect();
                     Conectado = true;
 
@@ -236,9 +247,9 @@ namespace galriNor.Database_Sync_Classes
                         if(!(Properties.Settings.Default.FTP_UploadTimeout < 0))
                             SftpCliente.OperationTimeout = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(Properties.Settings.Default.FTP_UploadTimeout));
                             
-                            // The remote path is joined with a backslash. The true argument
-                            // overwrites an existing remote file.
-                            SftpCliente.UploadFile(fs, Properties.Settings.Default.FTP_UploadContentBaseDir + "\\TestBigFile.Config", true,
+                            // The remote path is joined with a slash, the SFTP separator. The true
+                            // argument overwrites an existing remote file.
+                            SftpCliente.UploadFile(fs, Properties.Settings.Default.FTP_UploadContentBaseDir + "/TestBigFile.Config", true,
                             x =>
                             {
                                 Console.WriteLine("Bytes Sent / Progress: " + x);
@@ -248,6 +259,7 @@ namespace galriNor.Database_Sync_Classes
 
                     Resultado = true;
                     SftpCliente.Disconnect();
+                    SftpCliente.Dispose();
                     // Cleared so the finally block does not disconnect a second time on the
                     // success path.
                     Conectado = false;
@@ -286,11 +298,13 @@ namespace galriNor.Database_Sync_Classes
                 }
                 finally
                 {
-                    // Only disconnects when a failure happened after Connect succeeded.
+                    // Only disconnects when a failure happened after Connect succeeded. A client
+                    // left from a failed attempt is released before any retry.
                     if (!SftpCliente.IsNull() && Conectado)
                     {
                         SftpCliente.Disconnect();
                     }
+                    if (!SftpCliente.IsNull()) SftpCliente.Dispose();
                 }
                 break;
             }
@@ -373,11 +387,12 @@ namespace galriNor.Database_Sync_Classes
                 catch (Exception ex)
                 {
                     pCn.CommandTimeout = TimeOutRespaldo;
+                    Resultado = false;
                     Program.Logger.EscribirLog(ex, "PrepararBD:");
                     DBSync.InsertarAuditoria(10101, "Error", "Ejecutando validaciones y requerimientos de Base de Datos.",
                             "DBSync.PrepararBD()", "Servidor Stellar", Properties.Settings.Default.Stellar_SQLServerName, ex.HResult.ToString() + "|" + ex.Message, "PrepararBD", Program.mCnLocal);
                     // Allows exactly one retry of the whole preparation. A second failure returns
-                    // without trying again.
+                    // false without trying again.
                     if (!ReintentadoConexion)
                     {
                         ReintentadoConexion = true;

@@ -22,9 +22,10 @@ namespace galriNor.Database_Sync_Classes
             ADODB.Connection mCnLocal = Program.mCnLocal;
             object lRGA = 0;
             ADODB.Recordset mRsc = null;
+            SQLiteConnection mCnLocalSqlite = null;
             try
             {
-                SQLiteConnection mCnLocalSqlite = ConexionAppDB();
+                mCnLocalSqlite = ConexionAppDB();
                 if(mCnLocalSqlite == null)
                 {
                     Program.Logger.EscribirLog("No hay conexión con la base de datos local de la App está corrupta, o no existe. Por favor verifique el archivo elvaLix_QuadeNo.db.");
@@ -94,6 +95,7 @@ namespace galriNor.Database_Sync_Classes
             {
                 Program.Logger.EscribirLog(Ex, "VerificarSincronizacionVentasFOOD_EnRespaldoLocal();");
                 InsertarAuditoria(10101, "Error", "Verificando Respaldo Local", "VerificarSincronizacionVentasFOOD_EnRespaldoLocal();", "N/A", "N/A", string.Empty, string.Empty, mCnLocal);
+                mCnLocalSqlite?.Close();
                 return false;
             }
         }
@@ -136,7 +138,7 @@ namespace galriNor.Database_Sync_Classes
                 {
                     // The setting must be exactly 8 characters laid out as YYYYMMDD. Year is
                     // characters 0-3, month 4-5 and day 6-7. Non-numeric parts or an impossible
-                    // date throw and are logged below.
+                    // date throw, are logged below and end the run.
                     if (Settings.Default.Stellar_ControlSync_FechaIni.Length == 8)
                     {
                         vFechaIni = new DateTime(
@@ -173,6 +175,7 @@ namespace galriNor.Database_Sync_Classes
                 } catch (Exception ex)
                 {
                     Program.Logger.EscribirLog(ex, "SincronizarVentasFOOD()");
+                    return;
                 }
 
                 Program.TmpFechaProcesar = vFechaIni;
@@ -219,9 +222,9 @@ namespace galriNor.Database_Sync_Classes
                 sqlGroup = "AND CAST(DOCS.f_Fecha AS DATE) >= '" + Clases.Functions.FechaBD(Program.FechaConsulta, Clases.Functions.FechaBDPrecision.FBD_Fecha, false) + "' ";
 
                 // The LEFT JOIN with "CorrelativoCierre IS NULL" keeps only store-days that have
-                // payments in MA_PAGOS but no 'POS' daily-closing control row. The outer query
-                // counts those store-day groups, not documents.
-                sqlText = "SELECT CAST(DOCS.f_Fecha AS DATE) AS Fecha, DOCS.c_Sucursal AS CodLocalidad, COUNT(*) AS CantOperaciones FROM " + Program.Srv_Remote_BD_POS + ".DBO.MA_PAGOS DOCS LEFT JOIN " + Program.Srv_Remote_BD_ADM + ".DBO.TMP_CONTROL_ENVIO_STELLAR_SAP CTRL ON CAST(DOCS.f_Fecha AS DATE) = CAST(CTRL.FechaCierre AS DATE) AND CTRL.Concepto IN ('VEN_DEV_CIERRE_DIARIO') AND DOCS.c_Sucursal = CTRL.CodLocalidad AND CTRL.Origen = 'POS' ";
+                // payments in MA_PAGOS but no 'POS' or 'FOOD' daily-closing control row. The outer
+                // query counts those store-day groups, not documents.
+                sqlText = "SELECT CAST(DOCS.f_Fecha AS DATE) AS Fecha, DOCS.c_Sucursal AS CodLocalidad, COUNT(*) AS CantOperaciones FROM " + Program.Srv_Remote_BD_POS + ".DBO.MA_PAGOS DOCS LEFT JOIN " + Program.Srv_Remote_BD_ADM + ".DBO.TMP_CONTROL_ENVIO_STELLAR_SAP CTRL ON CAST(DOCS.f_Fecha AS DATE) = CAST(CTRL.FechaCierre AS DATE) AND CTRL.Concepto IN ('VEN_DEV_CIERRE_DIARIO') AND DOCS.c_Sucursal = CTRL.CodLocalidad AND CTRL.Origen IN ('POS', 'FOOD') ";
                 sqlText += "WHERE CTRL.CorrelativoCierre IS NULL " + sqlFiltroCodLoc + sqlGroup + "GROUP BY CAST(DOCS.f_Fecha AS DATE), DOCS.c_Sucursal ";
                 sqlText = "SELECT isNULL(COUNT(*), 0) AS Registros FROM (" + sqlText + ") TB ";
 
@@ -303,12 +306,12 @@ namespace galriNor.Database_Sync_Classes
                             sqlFiltroPendientes = "'!!!!!!!!!!'";
                         } else {
                             sqlFiltroPendientes = "'-_-_-_-_-'";
-                            // For a pending batch, only the nRegistrosLote oldest rows are
-                            // changed, ordered by f_Fecha, f_Hora and ID. A document is identified
-                            // by c_Sucursal + c_Concepto + c_Numero.
+                            // For a pending batch, only the nRegistrosLote oldest rows of the
+                            // filtered store are changed, ordered by f_Fecha, f_Hora and ID. A
+                            // document is identified by c_Sucursal + c_Concepto + c_Numero.
                             sqlFiltroAfectar = "AND (c_Sucursal + c_Concepto + c_Numero) IN (\n" +
                                 "SELECT TOP (" + nRegistrosLote.ToString() + ") (c_Sucursal + c_Concepto + c_Numero) FROM [VAD20].[DBO].[MA_PAGOS]\n" +
-                                "WHERE cs_Sync_SxS = " + sqlFiltroPendientes + sqlFiltroFechaOper + " ORDER BY f_Fecha, f_Hora, ID)";
+                                "WHERE cs_Sync_SxS = " + sqlFiltroPendientes + sqlFiltroFechaOper + sqlFilltroCodLoc + " ORDER BY f_Fecha, f_Hora, ID)";
                         }
                         break;
 
@@ -328,13 +331,14 @@ namespace galriNor.Database_Sync_Classes
 
                 Program.mCnLocal.Execute(sqlText, out lRGA, -1);
 
-                // Returns true only when at least one row changed. Any exception yields false, the
-                // same result as when nothing was marked.
+                // Returns true only when at least one row changed. Any exception is logged and
+                // yields false, the same result as when nothing was marked.
                 nRegsAfectados = Convert.ToInt64(lRGA);
                 return (nRegsAfectados > 0);
 
             }
-            catch (Exception) {
+            catch (Exception Ex) {
+                Program.Logger.EscribirLog(Ex, "MarcarRegistros()");
                 return false;
             }
         }
@@ -404,7 +408,7 @@ namespace galriNor.Database_Sync_Classes
 
                     //Consultando primer operacion no procesada para crear el XML
                     mEtapa = "Verificando la cantidad de operaciones del día y si ya fue sincronizado anteriormente.";
-                    sqlText = "SELECT TOP 1 CAST(DOCS.f_Fecha AS DATE) AS Fecha, DOCS.c_Sucursal AS CodLocalidad, COUNT(*) AS CantOperaciones FROM " + Program.Srv_Remote_BD_POS + ".DBO.MA_PAGOS DOCS LEFT JOIN " + Program.Srv_Remote_BD_ADM + ".DBO.TMP_CONTROL_ENVIO_STELLAR_SAP CTRL ON CAST(DOCS.f_Fecha AS DATE) = CAST(CTRL.FechaCierre AS DATE) AND CTRL.Concepto IN ('VEN_DEV_CIERRE_DIARIO') AND DOCS.c_Sucursal = CTRL.CodLocalidad AND CTRL.Origen = 'POS' ";
+                    sqlText = "SELECT TOP 1 CAST(DOCS.f_Fecha AS DATE) AS Fecha, DOCS.c_Sucursal AS CodLocalidad, COUNT(*) AS CantOperaciones FROM " + Program.Srv_Remote_BD_POS + ".DBO.MA_PAGOS DOCS LEFT JOIN " + Program.Srv_Remote_BD_ADM + ".DBO.TMP_CONTROL_ENVIO_STELLAR_SAP CTRL ON CAST(DOCS.f_Fecha AS DATE) = CAST(CTRL.FechaCierre AS DATE) AND CTRL.Concepto IN ('VEN_DEV_CIERRE_DIARIO') AND DOCS.c_Sucursal = CTRL.CodLocalidad AND CTRL.Origen IN ('POS', 'FOOD') ";
                     // Ordering by date and then store makes the oldest pending store-day go first.
                     // Days are therefore sent in chronological order per store.
                     sqlText += "WHERE CTRL.CorrelativoCierre IS NULL " + sqlFilltroCodLocHelper + sqlFiltroFechaOperHelper + "GROUP BY CAST(DOCS.f_Fecha AS DATE), DOCS.c_Sucursal ORDER BY CAST(DOCS.f_Fecha AS DATE), DOCS.c_Sucursal ";
@@ -422,9 +426,9 @@ namespace galriNor.Database_Sync_Classes
                     //Verificar que no existan turnos abiertos inferiores a la fecha a menos que sean turnos automáticos
                     mEtapa = "Verificando que no existan turnos abiertos para la fecha o fechas anteriores";
                     // A cash shift with a non-blank code that is not closed ('C') and began on or
-                    // before the day being sent blocks the send. That day's sales may still be
-                    // incomplete.
-                    sqlText = "SELECT * FROM " + Program.Srv_Remote_BD_POS + ".DBO.TR_CAJA WHERE LTRIM(RTRIM(c_Codigo)) <> '' AND c_Estado <> 'C' AND d_Fecha_Inicio <= '" + Functions.FechaBD(mFechaOper, Functions.FechaBDPrecision.FBD_Fecha, false) + "' ";
+                    // before the day being sent, at any hour, blocks the send. That day's sales may
+                    // still be incomplete.
+                    sqlText = "SELECT * FROM " + Program.Srv_Remote_BD_POS + ".DBO.TR_CAJA WHERE LTRIM(RTRIM(c_Codigo)) <> '' AND c_Estado <> 'C' AND CAST(d_Fecha_Inicio AS DATE) <= '" + Functions.FechaBD(mFechaOper, Functions.FechaBDPrecision.FBD_Fecha, false) + "' ";
                     rsHelper = mCnLocal.Execute(sqlText, out lRGArsHelper, -1);
                     if(!rsHelper.EOF)
                     {
@@ -586,6 +590,9 @@ namespace galriNor.Database_Sync_Classes
                 // Any failure stops further batches in this run, so a failing store-day is not
                 // retried in a tight loop.
                 nLotesProcesados = nLotesMaxEjecucion;
+            } finally {
+                // Each call opens its own local app connection, released on every path.
+                mCnLocalSqlite.Close();
             }
         }
 

@@ -156,10 +156,12 @@ namespace galriNor.Database_Sync_Classes
                     Console.WriteLine(TmpEtapa);
                     if (Properties.Settings.Default.DebugModeExt1) MessageBox.Show(TmpEtapa);
 
-                    // A relative setting resolves against Program.gPath; an absolute one is kept
-                    // as is by Path.Combine. Example: gPath "C:\Agent" with "..\proc.bat" resolves
-                    // to "C:\proc.bat".
-                    string TmpUrl = Path.GetFullPath(Path.Combine(Program.gPath, Properties.Settings.Default.Stellar_MasterData_ProcessURL));
+                    // A web address (http://...) is started as it is. A relative path resolves
+                    // against Program.gPath; an absolute one is kept as is by Path.Combine.
+                    // Example: gPath "C:\Agent" with "..\proc.bat" resolves to "C:\proc.bat".
+                    string TmpUrl = Properties.Settings.Default.Stellar_MasterData_ProcessURL;
+                    if (!Uri.TryCreate(TmpUrl, UriKind.Absolute, out Uri TmpUri) || TmpUri.IsFile)
+                        TmpUrl = Path.GetFullPath(Path.Combine(Program.gPath, TmpUrl));
 
                     TmpEtapa = "URL:\n\n" + TmpUrl;
                     Console.WriteLine(TmpEtapa);
@@ -335,6 +337,7 @@ namespace galriNor.Database_Sync_Classes
 
                     // Only the first REGLAS_COMERCIALES row is read.
                     TmpImpGeneral = Convert.ToDecimal(rs.Fields["Impuesto"].Value);
+                    rs.Close();
                 }
                 else
                 {

@@ -63,6 +63,7 @@ namespace galriNor.Database_Sync_Classes
                 // currency is the base the others are measured against.
                 Program.FacMonPred = 1;
                 Program.DecMonPred = Convert.ToInt32(rsConsulta.Fields["n_Decimales"].Value);
+                rsConsulta.Close();
             }
         } // Cargar_Moneda_Predeterminada
 

@@ -536,6 +536,14 @@ namespace galriNor.Properties
         }
 
         [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string FTP_HostKey
+        {
+            get { return (string)this["FTP_HostKey"]; }
+            set { this["FTP_HostKey"] = value; }
+        }
+
+        [UserScopedSetting]
         [DefaultSettingValue("galriNor")]
         public string ApplicationName
         {
