@@ -966,7 +966,7 @@ namespace galriNor.Clases
             catch (Exception ex)
             {
                 Program.Logger.EscribirLog(ex, "Functions.Correlativo()");
-                DBSync.InsertarAuditoria(10101, "Error", "Error obteniendo correlativo de ejecución de Agente.", "Functions.Correlativo()", String.Empty, String.Empty, Program.mCnLocal);
+                DBSync.InsertarAuditoria(Program.LogIDAuditoria, Program.ErrorLog, "Error obteniendo correlativo de ejecución de Agente.", "Functions.Correlativo()", String.Empty, String.Empty, Program.mCnLocal);
                 // On failure an empty string is returned after logging and auditing, so callers
                 // must check for empty rather than catch.
                 return string.Empty;

@@ -29,7 +29,7 @@ namespace galriNor.Database_Sync_Classes
                 Program.Logger.EscribirLog(ex, "Estableciendo conexión a Local App DB.");
                 // The failure is audited through the store database connection, not the SQLite
                 // one.
-                DBSync.InsertarAuditoria(10101, "Error Conexion LocalAppDB", "Estableciendo conexión a Local App DB.",
+                DBSync.InsertarAuditoria(Program.LogIDAuditoria, "Error Conexion LocalAppDB", "Estableciendo conexión a Local App DB.",
                     "ConexionAppDB()", "N/A", "N/A", Program.mCnLocal);
                 Console.WriteLine(ex);
             }
@@ -143,7 +143,7 @@ namespace galriNor.Database_Sync_Classes
                         if (Program.TaxList1 == null && Program.TaxList2 == null && Program.TaxList3 == null)
                         {
                             Program.Logger.EscribirLog("Datos de asociaciones de Codigos de Impuestos inválidos o no establecidos");
-                            DBSync.InsertarAuditoria(10101, "Error", "Datos de asociaciones de Codigos de Impuestos inválidos o no establecidos",
+                            DBSync.InsertarAuditoria(Program.LogIDAuditoria, Program.ErrorLog, "Datos de asociaciones de Codigos de Impuestos inválidos o no establecidos",
                                     "DBSync.IniciarAgente()", "Ejecucion Agente", Program.gCorrelativo, string.Empty, "Validacion Stellar", Program.mCnLocal);
                             return;
                         }
@@ -182,7 +182,7 @@ namespace galriNor.Database_Sync_Classes
             catch (Exception ex)
             {
                 Program.Logger.EscribirLog(ex, "Ejecutando Agente.");
-                DBSync.InsertarAuditoria(10101, "Error", "Ejecutando Agente.",
+                DBSync.InsertarAuditoria(Program.LogIDAuditoria, Program.ErrorLog, "Ejecutando Agente.",
                         "DBSync.IniciarAgente()", "Corrida Agente", Program.gCorrelativo, Program.mCnLocal);
             }
             finally
@@ -356,9 +356,9 @@ namespace galriNor.Database_Sync_Classes
                     }
                     
                     ///------- Inserta tipo de auditoria del agente como default, se inserta solo si no existe
-                    pCn.Execute("IF NOT EXISTS(SELECT * FROM [" + EscaparIdentificadorSQL(Program.Srv_Remote_BD_ADM) + "].[DBO].[MA_AUDITORIAS_TIPOS] WHERE ID = " + 10101L.ToString() + ")\n" +
+                    pCn.Execute("IF NOT EXISTS(SELECT * FROM [" + EscaparIdentificadorSQL(Program.Srv_Remote_BD_ADM) + "].[DBO].[MA_AUDITORIAS_TIPOS] WHERE ID = " + Program.LogIDAuditoria + ")\n" +
                         "INSERT INTO [" + EscaparIdentificadorSQL(Program.Srv_Remote_BD_ADM) + "].[DBO].[MA_AUDITORIAS_TIPOS] (ID, Descripcion, DescResourceID)\n" +
-                        "SELECT " + 10101L.ToString() + " AS ID, 'Log Error / Evento galriNor', 0 AS DescResourceID\n", out RecodsAffected, -1);
+                        "SELECT " + Program.LogIDAuditoria + " AS ID, 'Log Error / Evento galriNor', 0 AS DescResourceID\n", out RecodsAffected, -1);
 
                     // The audit columns are added only if absent, so repeated runs leave the
                     // schema unchanged.
@@ -389,7 +389,7 @@ namespace galriNor.Database_Sync_Classes
                     pCn.CommandTimeout = TimeOutRespaldo;
                     Resultado = false;
                     Program.Logger.EscribirLog(ex, "PrepararBD:");
-                    DBSync.InsertarAuditoria(10101, "Error", "Ejecutando validaciones y requerimientos de Base de Datos.",
+                    DBSync.InsertarAuditoria(Program.LogIDAuditoria, Program.ErrorLog, "Ejecutando validaciones y requerimientos de Base de Datos.",
                             "DBSync.PrepararBD()", "Servidor Stellar", Properties.Settings.Default.Stellar_SQLServerName, ex.HResult.ToString() + "|" + ex.Message, "PrepararBD", Program.mCnLocal);
                     // Allows exactly one retry of the whole preparation. A second failure returns
                     // false without trying again.

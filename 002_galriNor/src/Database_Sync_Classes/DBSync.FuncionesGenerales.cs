@@ -36,7 +36,7 @@ namespace galriNor.Database_Sync_Classes
                     Console.WriteLine("Marcando fallidos... " + Contador + " / " + pListaFallidos.Count);
                     // A null key part becomes an empty string before FixTSQL. A row whose column
                     // really holds '' can then match and be marked.
-                    Program.mCnLocal.Execute("UPDATE [VAD20].[DBO].[MA_PAGOS] SET cs_Sync_SxS = '!!!!!!!!!!'" +
+                    Program.mCnLocal.Execute("UPDATE [VAD20].[DBO].[MA_PAGOS] SET cs_Sync_SxS = '" + RegistrosPendientesFallidos + "'" +
                                     "\nWHERE c_Sucursal = '" + (aFallidos[1] ?? string.Empty).FixTSQL() + "'" +
                                     " AND c_Concepto = '" + (aFallidos[2] ?? string.Empty).FixTSQL() + "'" +
                                     " AND c_Numero = '" + (aFallidos[3] ?? string.Empty).FixTSQL() + "'" +
@@ -49,9 +49,10 @@ namespace galriNor.Database_Sync_Classes
             catch (Exception ex)
             {
                 Program.Logger.EscribirLog(ex, "Error marcando registros de ventas fallidos.");
-                // Audit type 10101 falls in the support-defined range (10000+) described on
-                // InsertarAuditoria. Program.gCorrelativo is recorded as the affected code.
-                InsertarAuditoria(10101, "Error", "Error marcando registros de ventas o devoluciones fallidos.", "DBSync.MarcarFallidos()", "Ejecución Agente", Program.gCorrelativo, Program.mCnLocal);
+                // The agent's audit type (10101) falls in the support-defined range (10000+)
+                // described on InsertarAuditoria. Program.gCorrelativo is recorded as the affected
+                // code.
+                InsertarAuditoria(Program.LogIDAuditoria, Program.ErrorLog, "Error marcando registros de ventas o devoluciones fallidos.", "DBSync.MarcarFallidos()", "Ejecución Agente", Program.gCorrelativo, Program.mCnLocal);
                 return false;
             }
         }

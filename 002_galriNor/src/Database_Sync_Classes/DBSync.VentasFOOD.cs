@@ -94,7 +94,7 @@ namespace galriNor.Database_Sync_Classes
             catch (Exception Ex)
             {
                 Program.Logger.EscribirLog(Ex, "VerificarSincronizacionVentasFOOD_EnRespaldoLocal();");
-                InsertarAuditoria(10101, "Error", "Verificando Respaldo Local", "VerificarSincronizacionVentasFOOD_EnRespaldoLocal();", "N/A", "N/A", string.Empty, string.Empty, mCnLocal);
+                InsertarAuditoria(Program.LogIDAuditoria, Program.ErrorLog, "Verificando Respaldo Local", "VerificarSincronizacionVentasFOOD_EnRespaldoLocal();", "N/A", "N/A", string.Empty, string.Empty, mCnLocal);
                 mCnLocalSqlite?.Close();
                 return false;
             }
@@ -297,15 +297,15 @@ namespace galriNor.Database_Sync_Classes
                 switch (pEstatus)
                 {
                     case RegistrosPendientesPorCorrida: //Registros del día completos
-                        sqlFiltroPendientes = "''";
+                        sqlFiltroPendientes = "'" + RegistrosNuevos + "'";
                         break;
 
                     case RegistrosPendientesPorLote: //Registros Pendientes y Fallidos por lote
                         if (pFallidos) //Registros Fallidos
                         {
-                            sqlFiltroPendientes = "'!!!!!!!!!!'";
+                            sqlFiltroPendientes = "'" + RegistrosPendientesFallidos + "'";
                         } else {
-                            sqlFiltroPendientes = "'-_-_-_-_-'";
+                            sqlFiltroPendientes = "'" + RegistrosPendientesPorCorrida + "'";
                             // For a pending batch, only the nRegistrosLote oldest rows of the
                             // filtered store are changed, ordered by f_Fecha, f_Hora and ID. A
                             // document is identified by c_Sucursal + c_Concepto + c_Numero.
@@ -316,7 +316,7 @@ namespace galriNor.Database_Sync_Classes
                         break;
 
                     default: //Llenar Docs con Pendientes por Sucursal
-                        sqlFiltroPendientes = "'..........'"; 
+                        sqlFiltroPendientes = "'" + RegistrosPendientesPorLote + "'";
                         break;
                 }
 
@@ -545,7 +545,7 @@ namespace galriNor.Database_Sync_Classes
                         mEtapa = "Respuesta Exitosa metodo CloseDay. Grabando Registro de Envio en el Servidor";
                         //Registrar en BD en SQL Server
                         mCnLocal.Execute("INSERT INTO TMP_CONTROL_ENVIO_STELLAR_SAP (Origen, CodLocalidad, Concepto, CorrelativoDocumento, FechaCierre, CorrelativoCierre, XMLEnviado) SELECT 'FOOD', '" + CodLocalidadOper.FixTSQL() + "', 'VEN_DEV_CIERRE_DIARIO', '', '" + galriNor.Clases.Functions.FechaBD(mFechaOper, galriNor.Clases.Functions.FechaBDPrecision.FBD_Fecha, false) + "', '" + mEmitCorrelativo.FixTSQL() + "', '" + mxmlResponse.FixTSQL() + "' ", out lRGA, -1);
-                        InsertarAuditoria(10101, "Information", "Envío exitoso de procesamiento de Transacciones POS de ventas y devoluciones.\tLocalidad " + CodLocalidadOper + "\tFecha " + mFechaOper.ToString() + "\tRespuestaWS:\n" + mxmlResponse.FixTSQL(), "DBSync.ConstruirRegistrosDeVentas()", "TransaccionesPOS", mFechaOper.ToString("yyyy-MM-dd"), Program.mCnLocal);
+                        InsertarAuditoria(Program.LogIDAuditoria, Program.InfoLog, "Envío exitoso de procesamiento de Transacciones POS de ventas y devoluciones.\tLocalidad " + CodLocalidadOper + "\tFecha " + mFechaOper.ToString() + "\tRespuestaWS:\n" + mxmlResponse.FixTSQL(), "DBSync.ConstruirRegistrosDeVentas()", "TransaccionesPOS", mFechaOper.ToString("yyyy-MM-dd"), Program.mCnLocal);
 
                         // The commit comes after the server control row and the audit entry, so
                         // both are kept or discarded together.
@@ -578,7 +578,7 @@ namespace galriNor.Database_Sync_Classes
                     lTransactionCheck = false;
                 }
                 Program.Logger.EscribirLog(Ex, "ConstruirRegistrosDeVentasFOOD();\n\nmEtapa=" + mEtapa + "\nLocalidad " + CodLocalidadOper + "\nFecha " + mFechaOper.ToString());
-                InsertarAuditoria(10101, "Error", "Error durante el procesamiento de Transacciones FOOD de ventas y devoluciones.\tLocalidad " + CodLocalidadOper + "\tFecha " + mFechaOper.ToString() + "\t" + mEtapa, "DBSync.ConstruirRegistrosDeVentas()", "TransaccionesFOOD", mFechaOper.ToString("yyyy-MM-dd"), "[" + Ex.HResult.ToString() + "][" + Ex.Message + "]", "Procesando_Excepcion", Program.mCnLocal);
+                InsertarAuditoria(Program.LogIDAuditoria, Program.ErrorLog, "Error durante el procesamiento de Transacciones FOOD de ventas y devoluciones.\tLocalidad " + CodLocalidadOper + "\tFecha " + mFechaOper.ToString() + "\t" + mEtapa, "DBSync.ConstruirRegistrosDeVentas()", "TransaccionesFOOD", mFechaOper.ToString("yyyy-MM-dd"), "[" + Ex.HResult.ToString() + "][" + Ex.Message + "]", "Procesando_Excepcion", Program.mCnLocal);
 
                 if (Program.gDebugMode)
                 {

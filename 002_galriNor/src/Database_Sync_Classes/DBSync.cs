@@ -45,7 +45,7 @@ namespace galriNor.Database_Sync_Classes
             {
                 Program.Logger.EscribirLog("No existe la Moneda Predeterminada. Verifique la configuración de Stellar en Ficha de Monedas.");
 
-                InsertarAuditoria(10101, "No existe moneda predeterminada.",
+                InsertarAuditoria(Program.LogIDAuditoria, "No existe moneda predeterminada.",
                     "No existe la Moneda Predeterminada. Verifique la configuración de Stellar en Ficha de Monedas.", "elvaLix_ZenbeRix", "N/A", "N/A", Program.mCnLocal);
 
                 // Exit code 0 reports a normal end even though no preferred currency exists, so a
