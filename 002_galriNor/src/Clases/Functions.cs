@@ -218,9 +218,9 @@ namespace galriNor.Clases
         {
             if (Text == null) return null;
             // An odd-length string drops its last character. Non-hex pairs throw.
-            byte[] rburst = new byte[Text.Length / 2];
-            for (int i = 0; i < rburst.Length; i++) rburst[i] = Convert.ToByte(Text.Substring(i * 2, 2), 16);
-            return rburst;
+            byte[] rValue = new byte[Text.Length / 2];
+            for (int i = 0; i < rValue.Length; i++) rValue[i] = Convert.ToByte(Text.Substring(i * 2, 2), 16);
+            return rValue;
         }
         #endregion
         #region Configuración de parámetros

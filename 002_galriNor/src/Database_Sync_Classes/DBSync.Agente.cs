@@ -329,7 +329,7 @@ namespace galriNor.Database_Sync_Classes
         public static bool PrepararBD(ref ADODB.Connection pCn)
         {
             var Resultado = true;
-            dynamic RecodsAffected;
+            dynamic RecordsAffected;
             var TimeOutRespaldo = 0;
             bool ReintentadoConexion = false;
 
@@ -351,14 +351,14 @@ namespace galriNor.Database_Sync_Classes
                         /// </summary>
                         pCn.Execute("ALTER TABLE [" + EscaparIdentificadorSQL(Program.Srv_Remote_BD_POS) + "].[DBO].[MA_PAGOS]\n" +
                             "ADD cs_Sync_SxS NVARCHAR(50) NOT NULL CONSTRAINT\n" +
-                            "[MA_PAGOS_DEFAULT_cs_Sync_SxS] DEFAULT ('')", out RecodsAffected, -1);
+                            "[MA_PAGOS_DEFAULT_cs_Sync_SxS] DEFAULT ('')", out RecordsAffected, -1);
                         Resultado = Resultado && true;
                     }
                     
                     ///------- Inserta tipo de auditoria del agente como default, se inserta solo si no existe
                     pCn.Execute("IF NOT EXISTS(SELECT * FROM [" + EscaparIdentificadorSQL(Program.Srv_Remote_BD_ADM) + "].[DBO].[MA_AUDITORIAS_TIPOS] WHERE ID = " + Program.LogIDAuditoria + ")\n" +
                         "INSERT INTO [" + EscaparIdentificadorSQL(Program.Srv_Remote_BD_ADM) + "].[DBO].[MA_AUDITORIAS_TIPOS] (ID, Descripcion, DescResourceID)\n" +
-                        "SELECT " + Program.LogIDAuditoria + " AS ID, 'Log Error / Evento galriNor', 0 AS DescResourceID\n", out RecodsAffected, -1);
+                        "SELECT " + Program.LogIDAuditoria + " AS ID, 'Log Error / Evento galriNor', 0 AS DescResourceID\n", out RecordsAffected, -1);
 
                     // The audit columns are added only if absent, so repeated runs leave the
                     // schema unchanged.
@@ -366,7 +366,7 @@ namespace galriNor.Database_Sync_Classes
                     {
                         pCn.Execute("ALTER TABLE [" + EscaparIdentificadorSQL(Program.Srv_Remote_BD_ADM) + "].[DBO].[MA_AUDITORIAS]\n" +
                             "ADD CodigoRetorno NVARCHAR(255) NOT NULL CONSTRAINT \n" +
-                            "[MA_AUDITORIAS_DEFAULT_CodigoRetorno] DEFAULT ('')", out RecodsAffected, -1);
+                            "[MA_AUDITORIAS_DEFAULT_CodigoRetorno] DEFAULT ('')", out RecordsAffected, -1);
                         Resultado = Resultado && true;
                     }
 
@@ -374,7 +374,7 @@ namespace galriNor.Database_Sync_Classes
                     {
                         pCn.Execute("ALTER TABLE [" + EscaparIdentificadorSQL(Program.Srv_Remote_BD_ADM) + "].[DBO].[MA_AUDITORIAS]\n" +
                             "ADD AccionRealizada NVARCHAR(255) NOT NULL CONSTRAINT \n" +
-                            "[MA_AUDITORIAS_DEFAULT_AccionRealizada] DEFAULT ('')", out RecodsAffected, -1);
+                            "[MA_AUDITORIAS_DEFAULT_AccionRealizada] DEFAULT ('')", out RecordsAffected, -1);
                         Resultado = Resultado && true;
                     }
 

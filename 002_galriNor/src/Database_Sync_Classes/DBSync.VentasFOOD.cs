@@ -284,11 +284,11 @@ namespace galriNor.Database_Sync_Classes
                     sqlFiltroFechaOper = " AND bDocNoFiscal = 0";
                 }
 
-                string sqlFilltroCodLoc = string.Empty;
+                string sqlFiltroCodLoc = string.Empty;
                 object lRGA;
                 if (!Properties.Settings.Default.Stellar_CodLocalidad.Equals("*"))
                 {
-                    sqlFilltroCodLoc = " AND c_Sucursal = '" + Properties.Settings.Default.Stellar_CodLocalidad.FixTSQL() + "'";
+                    sqlFiltroCodLoc = " AND c_Sucursal = '" + Properties.Settings.Default.Stellar_CodLocalidad.FixTSQL() + "'";
                 }
 
                 // Each status selects which current cs_Sync_SxS marker is eligible for change.
@@ -311,7 +311,7 @@ namespace galriNor.Database_Sync_Classes
                             // document is identified by c_Sucursal + c_Concepto + c_Numero.
                             sqlFiltroAfectar = "AND (c_Sucursal + c_Concepto + c_Numero) IN (\n" +
                                 "SELECT TOP (" + nRegistrosLote.ToString() + ") (c_Sucursal + c_Concepto + c_Numero) FROM [VAD20].[DBO].[MA_PAGOS]\n" +
-                                "WHERE cs_Sync_SxS = " + sqlFiltroPendientes + sqlFiltroFechaOper + sqlFilltroCodLoc + " ORDER BY f_Fecha, f_Hora, ID)";
+                                "WHERE cs_Sync_SxS = " + sqlFiltroPendientes + sqlFiltroFechaOper + sqlFiltroCodLoc + " ORDER BY f_Fecha, f_Hora, ID)";
                         }
                         break;
 
@@ -324,7 +324,7 @@ namespace galriNor.Database_Sync_Classes
                 // rather than "*".
                 sqlText = "UPDATE [VAD20].[DBO].[MA_PAGOS] SET cs_Sync_SxS = '" + pEstatus + "'\n" +
                     "WHERE cs_Sync_SxS IN (" + sqlFiltroPendientes + ")" +
-                    sqlFiltroAfectar + sqlFiltroFechaOper + sqlFilltroCodLoc;
+                    sqlFiltroAfectar + sqlFiltroFechaOper + sqlFiltroCodLoc;
 
                 if (Program.gDebugMode)
                     Program.Logger.EscribirLog(sqlText);
@@ -383,7 +383,7 @@ namespace galriNor.Database_Sync_Classes
             {
                 ADODB.Recordset rsHelper;
                 object lRGArsHelper;
-                string sqlFilltroCodLocHelper = string.Empty;
+                string sqlFiltroCodLocHelper = string.Empty;
                 string sqlFiltroFechaOperHelper = string.Empty;
 
                 //Determinando rango de fecha de operación a procesar en modalidad prueba
@@ -401,7 +401,7 @@ namespace galriNor.Database_Sync_Classes
 
                     if (!Properties.Settings.Default.Stellar_CodLocalidad.Equals("*"))
                     {
-                        sqlFilltroCodLocHelper = "AND DOCS.c_Sucursal = '" + Properties.Settings.Default.Stellar_CodLocalidad.FixTSQL() + "' ";
+                        sqlFiltroCodLocHelper = "AND DOCS.c_Sucursal = '" + Properties.Settings.Default.Stellar_CodLocalidad.FixTSQL() + "' ";
                     }
 
                     sqlFiltroFechaOperHelper = "AND CAST(DOCS.f_Fecha AS DATE) >= '" + Functions.FechaBD(Program.FechaConsulta, Functions.FechaBDPrecision.FBD_Fecha, false) + "' ";
@@ -411,7 +411,7 @@ namespace galriNor.Database_Sync_Classes
                     sqlText = "SELECT TOP 1 CAST(DOCS.f_Fecha AS DATE) AS Fecha, DOCS.c_Sucursal AS CodLocalidad, COUNT(*) AS CantOperaciones FROM " + Program.Srv_Remote_BD_POS + ".DBO.MA_PAGOS DOCS LEFT JOIN " + Program.Srv_Remote_BD_ADM + ".DBO.TMP_CONTROL_ENVIO_STELLAR_SAP CTRL ON CAST(DOCS.f_Fecha AS DATE) = CAST(CTRL.FechaCierre AS DATE) AND CTRL.Concepto IN ('VEN_DEV_CIERRE_DIARIO') AND DOCS.c_Sucursal = CTRL.CodLocalidad AND CTRL.Origen IN ('POS', 'FOOD') ";
                     // Ordering by date and then store makes the oldest pending store-day go first.
                     // Days are therefore sent in chronological order per store.
-                    sqlText += "WHERE CTRL.CorrelativoCierre IS NULL " + sqlFilltroCodLocHelper + sqlFiltroFechaOperHelper + "GROUP BY CAST(DOCS.f_Fecha AS DATE), DOCS.c_Sucursal ORDER BY CAST(DOCS.f_Fecha AS DATE), DOCS.c_Sucursal ";
+                    sqlText += "WHERE CTRL.CorrelativoCierre IS NULL " + sqlFiltroCodLocHelper + sqlFiltroFechaOperHelper + "GROUP BY CAST(DOCS.f_Fecha AS DATE), DOCS.c_Sucursal ORDER BY CAST(DOCS.f_Fecha AS DATE), DOCS.c_Sucursal ";
 
                     rsHelper = mCnLocal.Execute(sqlText, out lRGArsHelper, -1); 
                     if(!rsHelper.EOF)
