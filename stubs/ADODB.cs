@@ -104,11 +104,7 @@ namespace ADODB
         }
     }
 
-    public interface _Recordset
-    {
-    }
-
-    public class Recordset : _Recordset
+    public class Recordset
     {
         internal DataTable Table;
         private SQLiteDataAdapter Adapter;

@@ -122,7 +122,7 @@ namespace galriNor.Clases
                 // The timeout is set in seconds. Errors are only written to the console, so
                 // callers cannot detect a failed statement.
                 cmd.CommandTimeout = 30000;
-                int retVal = cmd.ExecuteNonQuery();
+                cmd.ExecuteNonQuery();
             }
             catch (Exception ex)
             {
@@ -740,9 +740,7 @@ namespace galriNor.Clases
             try
             {
                 // A blank server name uses the local registration.
-                dynamic NewObject = Interaction.CreateObject(pClass, pServerName);
-
-                return NewObject;
+                return Interaction.CreateObject(pClass, pServerName);
             }
             catch (Exception ex)
             {
@@ -770,9 +768,9 @@ namespace galriNor.Clases
 
                 foreach (string Temp in TMP)
                 {
-                    if (!colTemp.Contains(Temp.ToString()))
+                    if (!colTemp.Contains(Temp))
                     {
-                        colTemp.Add(Temp.ToString());
+                        colTemp.Add(Temp);
                     }
                 }
 
@@ -807,7 +805,7 @@ namespace galriNor.Clases
                     // Each entry splits at the first colon only, so values may contain colons. An
                     // entry without a colon throws, and the whole result becomes null. Duplicate
                     // keys keep the first value.
-                    TabTemp = Temp.ToString().Split(new char[] { ':' }, 2);
+                    TabTemp = Temp.Split(new char[] { ':' }, 2);
                     if (!dicTemp.ContainsKey(TabTemp[0])) dicTemp.Add(TabTemp[0], TabTemp[1]);
                 }
 
@@ -1245,13 +1243,8 @@ namespace galriNor.Clases
         /// <returns></returns>
         public static String SoapCallWithRawResponse(String URLEndPoint, String SoapEnvelopeRequest, int Timeout = -1)
         {
-            int TimeoutNow;
-
-            // TimeoutNow is computed but the request below is given Timeout directly, so the
-            // default of -1 reaches HttpWebRequest as its infinite-timeout value rather than
-            // Int32.MaxValue.
-            if (Timeout == -1) TimeoutNow = Int32.MaxValue; else TimeoutNow = Timeout;
-
+            // The request is given Timeout as it is, so the default of -1 reaches HttpWebRequest
+            // as its infinite-timeout value.
             string rValue = String.Empty;
 
             //Ejecución de envio y obtención de respuesta
@@ -1297,13 +1290,8 @@ namespace galriNor.Clases
         /// <returns></returns>
         public static XmlDocument SoapCallWithXmlResponse(String URLEndPoint, String SoapEnvelopeRequest, int Timeout = -1)
         {
-            int TimeoutNow;
-
-            // TimeoutNow is computed but the request below is given Timeout directly, so the
-            // default of -1 reaches HttpWebRequest as its infinite-timeout value rather than
-            // Int32.MaxValue.
-            if (Timeout == -1) TimeoutNow = Int32.MaxValue; else TimeoutNow = Timeout;
-
+            // The request is given Timeout as it is, so the default of -1 reaches HttpWebRequest
+            // as its infinite-timeout value.
             string xRespuesta = String.Empty;
             XmlDocument rValue = null;
 

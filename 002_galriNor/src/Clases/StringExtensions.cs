@@ -97,8 +97,7 @@ namespace galriNor.Clases
 				HMACSHA512 cryptographicTransformation = new HMACSHA512(KeyInBytes);
 				byte[] cryptographicResult = cryptographicTransformation.ComputeHash(InputInBytes);
 
-				string Result = Functions.ByteToHex2(cryptographicResult);
-				return Result;
+				return Functions.ByteToHex2(cryptographicResult);
 			} catch (Exception) {
 				return "undefined";
 			}
@@ -114,8 +113,7 @@ namespace galriNor.Clases
 				HMACSHA512 cryptographicTransformation = new HMACSHA512(KeyInBytes);
 				byte[] cryptographicResult = cryptographicTransformation.ComputeHash(InputInBytes);
 
-				string Result = Functions.ByteToHex2(cryptographicResult);
-				return Result;
+				return Functions.ByteToHex2(cryptographicResult);
 			} catch (Exception) {
 				return "undefined";
 			}

@@ -267,9 +267,7 @@ namespace galriNor.Database_Sync_Classes
                 }
                 catch (Renci.SshNet.Common.SshAuthenticationException)
                 {
-                    dynamic Resp;
-
-                    Resp = Functions.SafeCreateObject("SQLSafeGuard.Service", "");
+                    dynamic Resp = Functions.SafeCreateObject("SQLSafeGuard.Service", "");
 
                     MessageBox.Show("Los datos de acceso para la conexión al Servidor SFTP no estan establecidos o son incorrectos. Se le solicitarán a continuación.");
 
@@ -352,7 +350,6 @@ namespace galriNor.Database_Sync_Classes
                         pCn.Execute("ALTER TABLE [" + EscaparIdentificadorSQL(Program.Srv_Remote_BD_POS) + "].[DBO].[MA_PAGOS]\n" +
                             "ADD cs_Sync_SxS NVARCHAR(50) NOT NULL CONSTRAINT\n" +
                             "[MA_PAGOS_DEFAULT_cs_Sync_SxS] DEFAULT ('')", out RecordsAffected, -1);
-                        Resultado = Resultado && true;
                     }
                     
                     ///------- Inserta tipo de auditoria del agente como default, se inserta solo si no existe
@@ -367,7 +364,6 @@ namespace galriNor.Database_Sync_Classes
                         pCn.Execute("ALTER TABLE [" + EscaparIdentificadorSQL(Program.Srv_Remote_BD_ADM) + "].[DBO].[MA_AUDITORIAS]\n" +
                             "ADD CodigoRetorno NVARCHAR(255) NOT NULL CONSTRAINT \n" +
                             "[MA_AUDITORIAS_DEFAULT_CodigoRetorno] DEFAULT ('')", out RecordsAffected, -1);
-                        Resultado = Resultado && true;
                     }
 
                     if (!Functions.ExisteCampoTabla("AccionRealizada", "MA_AUDITORIAS", ref pCn, Program.Srv_Remote_BD_ADM ?? string.Empty)) 
@@ -375,7 +371,6 @@ namespace galriNor.Database_Sync_Classes
                         pCn.Execute("ALTER TABLE [" + EscaparIdentificadorSQL(Program.Srv_Remote_BD_ADM) + "].[DBO].[MA_AUDITORIAS]\n" +
                             "ADD AccionRealizada NVARCHAR(255) NOT NULL CONSTRAINT \n" +
                             "[MA_AUDITORIAS_DEFAULT_AccionRealizada] DEFAULT ('')", out RecordsAffected, -1);
-                        Resultado = Resultado && true;
                     }
 
                     /// <summary>

@@ -82,8 +82,7 @@ namespace galriNor.Database_Sync_Classes
                             }
                         }
 
-                        dynamic objSQLSecurity = null;
-                        objSQLSecurity = Functions.SafeCreateObject("SQLSafeGuard.Service", "");
+                        dynamic objSQLSecurity = Functions.SafeCreateObject("SQLSafeGuard.Service", "");
                         if (objSQLSecurity != null)
                         {
                             System.Windows.Forms.MessageBox.Show("Los datos de acceso para la conexión al Servidor de Stellar no estan establecidos o son incorrectos. Se le solicitarán a continuación.");

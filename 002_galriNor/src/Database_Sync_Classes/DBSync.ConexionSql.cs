@@ -2,16 +2,10 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Windows.Forms;
-using System.Runtime.CompilerServices;
-
-using Microsoft.CSharp.RuntimeBinder;
 using galriNor.Clases;
-
-using galriNor.Database_Sync_Classes;
 
 using ADODB;
 using Microsoft.VisualBasic;
-using Binder = Microsoft.CSharp.RuntimeBinder.Binder;
 
 namespace galriNor.Database_Sync_Classes
 {
@@ -44,10 +38,9 @@ namespace galriNor.Database_Sync_Classes
                 // open-state check below.
                 if (sqlex.Number == 18456 && sqlex.ErrorCode == -2146232060)
                 {
-                    dynamic mSecurity = null;
                     // When the object cannot be created, the user is never prompted and the
                     // failure is only logged.
-                    mSecurity = Functions.SafeCreateObject("SQLSafeGuard.Service", "");
+                    dynamic mSecurity = Functions.SafeCreateObject("SQLSafeGuard.Service", "");
                     if (mSecurity != null)
                     {
                         MessageBox.Show("Los datos de acceso para la conexión al Servidor de Stellar no estan establecidos o son incorrectos. Se le solicitarán a continuación.");

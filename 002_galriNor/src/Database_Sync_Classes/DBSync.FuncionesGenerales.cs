@@ -6,7 +6,6 @@ using galriNor.Clases;
 using galriNor;
 using System.Xml;
 using System.Diagnostics;
-using System.Runtime.CompilerServices;
 
 namespace galriNor.Database_Sync_Classes
 {
@@ -75,9 +74,6 @@ namespace galriNor.Database_Sync_Classes
             // another try.
             try
             {
-                ADODB.Connection x = null;
-                x = Conexion;
-
                 ADODB.Recordset rsDestino = null;
                 string strsql = string.Empty;
 
@@ -86,7 +82,7 @@ namespace galriNor.Database_Sync_Classes
                 // columns. That lets AddNew insert a row without reading any existing data.
                 strsql = "SELECT * FROM [" + Program.Srv_Remote_BD_ADM + "].[DBO].[MA_AUDITORIAS] WHERE 1 = 2";
 
-                rsDestino.Open(strsql, x, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic, -1);
+                rsDestino.Open(strsql, Conexion, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic, -1);
 
                 rsDestino.AddNew(Type.Missing, Type.Missing);
                 rsDestino.Fields["Cod_Prod"].Value = Program.gCodProducto;
@@ -519,14 +515,10 @@ namespace galriNor.Database_Sync_Classes
             {
                 ftp TmpOclsFTP = new ftp(HostName, User, Pass);
 
-                bool TmpResultado = false;
-
-                TmpResultado = TmpOclsFTP.CheckFTPAccess("/");
+                bool TmpResultado = TmpOclsFTP.CheckFTPAccess("/");
 
                 User = TmpOclsFTP.ReturnFTPUser();
                 Pass = TmpOclsFTP.ReturnFTPPwd();
-
-                TmpOclsFTP = null;
 
                 return TmpResultado;
             }

@@ -33,14 +33,13 @@ namespace galriNor.Database_Sync_Classes
                 }
 
                 SQLiteCommand rCmd;
-                int intRowsCmd;
 
                 //Asegurando existencia de TMP_CONTROL_ENVIO_STELLAR_SAP en la BD Local
                 rCmd = mCnLocalSqlite.CreateCommand();
                 // Creates the backup table on first use, so the SELECT below never fails on a new
                 // or emptied SQLite file.
                 rCmd.CommandText = "CREATE TABLE IF NOT EXISTS TMP_CONTROL_ENVIO_STELLAR_SAP (Origen TEXT, CodLocalidad TEXT, Concepto TEXT, CorrelativoDocumento TEXT, FechaCierre TEXT, CorrelativoCierre TEXT, ProcesadoEn TIMESTAMP DEFAULT CURRENT_TIMESTAMP, XMLEnviado TEXT, XMLDebug TEXT) ";
-                intRowsCmd = rCmd.ExecuteNonQuery();
+                rCmd.ExecuteNonQuery();
 
                 //Buscar registros de envios de cierres de días por localidad
                 rCmd = mCnLocalSqlite.CreateCommand();
@@ -77,7 +76,7 @@ namespace galriNor.Database_Sync_Classes
                     // again below. Each pass handles one backup row and then starts over, so the
                     // loop ends only once no FOOD daily-closing rows remain in the SQLite backup.
                     mRc.Close();
-                    intRowsCmd = rCmd.ExecuteNonQuery();
+                    rCmd.ExecuteNonQuery();
 
                     //Buscar si existen otros
                     rCmd = mCnLocalSqlite.CreateCommand();
@@ -353,10 +352,9 @@ namespace galriNor.Database_Sync_Classes
             ADODB.Recordset mRs = null;
             string mEtapa = string.Empty;
             string sqlText = string.Empty;
-            string sqlFiltroCodLoc = string.Empty;
             
             DateTime mInicio = DateTime.Now;
-            DateTime mNow0, mNow1, mTmp;
+            DateTime mNow1;
             DateTime mFechaOper = DateTime.MinValue;
 
             object lRGA;
@@ -465,11 +463,8 @@ namespace galriNor.Database_Sync_Classes
                 //Recorriendo recordset de data documentos de sincronizaacion SAP2SAP
                 if (!mRs.EOF)
                 {
-                    string mHelperLineas = string.Empty;
-
                     while (!mRs.EOF)
                     {
-                        string mXmlHelper = string.Empty;
                         mRs.MoveNext();
                     }
                 }
@@ -477,7 +472,6 @@ namespace galriNor.Database_Sync_Classes
                 mEtapa = "Consolidando XML con datos del día para su envío.";
                 mxmlData += "</data>";
 
-                string mxmlRequest = mxmlData;
                 string mxmlResponse = mxmlData;
                 bool lSoapReq = false;
 
@@ -497,7 +491,7 @@ namespace galriNor.Database_Sync_Classes
                     //Registrando en control en Cliente
                     SQLiteCommand rCmd = mCnLocalSqlite.CreateCommand();
                     rCmd.CommandText = "CREATE TABLE IF NOT EXISTS TMP_CONTROL_ENVIO_STELLAR_SAP (Origen TEXT, CodLocalidad TEXT, Concepto TEXT, CorrelativoDocumento TEXT, FechaCierre TEXT, CorrelativoCierre TEXT, ProcesadoEn TIMESTAMP DEFAULT CURRENT_TIMESTAMP, XMLEnviado TEXT, XMLDebug TEXT)";
-                    int intRowsCmd = rCmd.ExecuteNonQuery();
+                    rCmd.ExecuteNonQuery();
 
                     rCmd = mCnLocalSqlite.CreateCommand();
                     // ProcesadoEn is set explicitly here instead of relying on the column default.
@@ -511,7 +505,7 @@ namespace galriNor.Database_Sync_Classes
                     rCmd.Parameters.Add(new SQLiteParameter("@CorrelativoCierre", mCorrelativoCierre));
                     rCmd.Parameters.Add(new SQLiteParameter("@FechaProceso", DateTime.Now));
                     rCmd.Parameters.Add(new SQLiteParameter("@XmlRequest", mxmlResponse));
-                    intRowsCmd = rCmd.ExecuteNonQuery();
+                    rCmd.ExecuteNonQuery();
 
                     lSoapReq = true;
                 } else { 
@@ -527,7 +521,7 @@ namespace galriNor.Database_Sync_Classes
                         //Registrando en control en Cliente
                         SQLiteCommand rCmd = mCnLocalSqlite.CreateCommand();
                         rCmd.CommandText = "CREATE TABLE IF NOT EXISTS TMP_CONTROL_ENVIO_STELLAR_SAP (Origen TEXT, CodLocalidad TEXT, Concepto TEXT, CorrelativoDocumento TEXT, FechaCierre TEXT, CorrelativoCierre TEXT, ProcesadoEn TIMESTAMP DEFAULT CURRENT_TIMESTAMP, XMLEnviado TEXT, XMLDebug TEXT)";
-                        int intRowsCmd = rCmd.ExecuteNonQuery();
+                        rCmd.ExecuteNonQuery();
 
                         rCmd = mCnLocalSqlite.CreateCommand();
                         rCmd.CommandText = "INSERT INTO TMP_CONTROL_ENVIO_STELLAR_SAP (Origen, CodLocalidad, Concepto, CorrelativoDocumento, FechaCierre, CorrelativoCierre, ProcesadoEn, XMLEnviado) SELECT @Origen, @CodLoc, @Concepto, @NumDoc, @FechaCierre, @CorrelativoCierre, @FechaProceso, @XmlRequest";
@@ -540,7 +534,7 @@ namespace galriNor.Database_Sync_Classes
                         rCmd.Parameters.Add(new SQLiteParameter("@CorrelativoCierre", mEmitCorrelativo));
                         rCmd.Parameters.Add(new SQLiteParameter("@FechaProceso", dtEmit));
                         rCmd.Parameters.Add(new SQLiteParameter("@XmlRequest", mxmlResponse));
-                        intRowsCmd = rCmd.ExecuteNonQuery();
+                        rCmd.ExecuteNonQuery();
 
                         mEtapa = "Respuesta Exitosa metodo CloseDay. Grabando Registro de Envio en el Servidor";
                         //Registrar en BD en SQL Server
@@ -562,7 +556,7 @@ namespace galriNor.Database_Sync_Classes
                         rCmd.Parameters.Add(new SQLiteParameter("@CodLoc", CodLocalidadOper));
                         rCmd.Parameters.Add(new SQLiteParameter("@Origen", "FOOD"));
                         rCmd.Parameters.Add(new SQLiteParameter("@Correlativo", mEmitCorrelativo));
-                        intRowsCmd = rCmd.ExecuteNonQuery();
+                        rCmd.ExecuteNonQuery();
                         mCnLocalSqlite.Close();
                     } else {
                         throw new Exception("Fallo al enviar cierre de día [" + CodLocalidadOper + "][" + mFechaOper.ToString("yyyy-MM-dd") + "].");

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using System.Data.SqlTypes;
 using Renci.SshNet;
 using ADODB;
-using _Recordset = ADODB._Recordset;
-using galriNor.Database_Sync_Classes;
 
 
 namespace galriNor.Database_Sync_Classes
