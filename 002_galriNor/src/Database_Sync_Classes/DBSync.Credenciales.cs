@@ -28,8 +28,8 @@ namespace galriNor.Database_Sync_Classes
 
                 if (objProxyGuard != null)
                 {
-                    Program.mStellarDBUser = objProxyGuard.Decode((Int64)Program.gCodProducto, Program.gNombreProducto, Program.gPK, Program.mStellarDBUser);
-                    Program.mStellarDBPass = objProxyGuard.Decode((Int64)Program.gCodProducto, Program.gNombreProducto, Program.gPK, Program.mStellarDBPass);
+                    Program.mStellarDBUser = objProxyGuard.Decode(Program.gCodProducto, Program.gNombreProducto, Program.gPK, Program.mStellarDBUser);
+                    Program.mStellarDBPass = objProxyGuard.Decode(Program.gCodProducto, Program.gNombreProducto, Program.gPK, Program.mStellarDBPass);
                 }
                 else
                 {
@@ -124,8 +124,8 @@ namespace galriNor.Database_Sync_Classes
             objProxyGuard = Functions.SafeCreateObject("SQLSafeGuard.Service");
             if (objProxyGuard != null)
             {
-                Program.mUserFTP = objProxyGuard.Decode((Int64)Program.gCodProducto, Program.gNombreProducto, Program.gPK, Program.mUserFTP);
-                Program.mPassFTP = objProxyGuard.Decode((Int64)Program.gCodProducto, Program.gNombreProducto, Program.gPK, Program.mPassFTP);
+                Program.mUserFTP = objProxyGuard.Decode(Program.gCodProducto, Program.gNombreProducto, Program.gPK, Program.mUserFTP);
+                Program.mPassFTP = objProxyGuard.Decode(Program.gCodProducto, Program.gNombreProducto, Program.gPK, Program.mPassFTP);
                 // An undefined decoded value becomes "*".
                 if (Program.mUserFTP.isUndefined())
                     Program.mUserFTP = "*";
