@@ -4,9 +4,7 @@ using System.Data.SqlClient;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using galriNor.Properties;
-using Microsoft.CSharp.RuntimeBinder;
 using galriNor;
 
 namespace AgentSyncWebExistencia.Clases
@@ -153,7 +151,7 @@ namespace AgentSyncWebExistencia.Clases
                 pDBConnection.Open();
                 // CommandTimeout is measured in seconds.
                 cmd.CommandTimeout = 30000; //500 minutos
-                var intResultado = cmd.ExecuteNonQuery();
+                cmd.ExecuteNonQuery();
             }
             catch (Exception exc)
             {
@@ -268,7 +266,6 @@ namespace AgentSyncWebExistencia.Clases
         {
             var cmd =
                 new SqlCommand(CommandText,Connection, Transaction);
-            cmd.Transaction = Transaction;
             if (Params != null)
                 cmd.Parameters.AddRange(Params);
             return cmd;
@@ -280,7 +277,6 @@ namespace AgentSyncWebExistencia.Clases
         {
             var cmd =
                 new SqlCommand(CommandText,Connection, Transaction);
-            cmd.Transaction = Transaction;
             if (Params != null)
                 cmd.Parameters.AddRange(Params);
             if (CommandTimeout != -1)
@@ -943,8 +939,7 @@ namespace AgentSyncWebExistencia.Clases
         {
             try
             {
-                object obj = Microsoft.VisualBasic.Interaction.CreateObject(pClass, pServerName);
-                return obj;
+                return Microsoft.VisualBasic.Interaction.CreateObject(pClass, pServerName);
             }
             catch (Exception exc)
             {

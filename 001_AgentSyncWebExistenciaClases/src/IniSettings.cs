@@ -32,8 +32,8 @@ namespace AgentSyncWebExistencia.Clases
             // Values longer than 9999 characters come back truncated, because the buffer also
             // holds the terminating null.
             var temp = new StringBuilder(10000);
-            int i = GetPrivateProfileString(Section, Key, CustomDefaultValue, temp,
-                                            10000, QuickSettings.FilePath);
+            GetPrivateProfileString(Section, Key, CustomDefaultValue, temp,
+                                    10000, QuickSettings.FilePath);
             return temp.ToString();
         }
 
@@ -42,8 +42,8 @@ namespace AgentSyncWebExistencia.Clases
             var temp = new StringBuilder(10000);
             // A missing key or file yields Property.DefaultValue as text, and a null DefaultValue
             // throws here.
-            int i = GetPrivateProfileString(Section, Key, Property.DefaultValue.ToString(), temp,
-                                            10000, QuickSettings.FilePath);
+            GetPrivateProfileString(Section, Key, Property.DefaultValue.ToString(), temp,
+                                    10000, QuickSettings.FilePath);
             // Records where the value lives, but only when not already set, so that Get(Property)
             // and Set(Item) can find it later without a section and key.
             if (Property.Attributes["Section"] == null) Property.Attributes.Add("Section", Section);
@@ -55,10 +55,10 @@ namespace AgentSyncWebExistencia.Clases
         public string Get(SettingsProperty Property)
         {
             var temp = new StringBuilder(10000);
-            int i = GetPrivateProfileString(Property.Attributes["Section"].ToString(),
-                                            Property.Attributes["Key"].ToString(),
-                                            Property.DefaultValue.ToString(), temp,
-                                            10000, QuickSettings.FilePath);
+            GetPrivateProfileString(Property.Attributes["Section"].ToString(),
+                                    Property.Attributes["Key"].ToString(),
+                                    Property.DefaultValue.ToString(), temp,
+                                    10000, QuickSettings.FilePath);
             return temp.ToString();
         }
     }

@@ -59,14 +59,12 @@ namespace AgentSyncWebExistencia.Clases
                 // Strips "<assembly name>.exe" from the executable's full path, so
                 // "C:\Tools\Sync.exe" becomes "C:\Tools\". Replace removes every occurrence, not
                 // only the trailing one.
-                string retorno = Assembly.GetExecutingAssembly().Location.Replace(Assembly.GetExecutingAssembly().GetName().Name + ".exe", string.Empty);
-                return retorno;
+                return Assembly.GetExecutingAssembly().Location.Replace(Assembly.GetExecutingAssembly().GetName().Name + ".exe", string.Empty);
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
-                string retorno = Assembly.GetExecutingAssembly().Location.Replace(Assembly.GetExecutingAssembly().GetName().Name + ".exe", string.Empty);
-                return retorno;
+                return Assembly.GetExecutingAssembly().Location.Replace(Assembly.GetExecutingAssembly().GetName().Name + ".exe", string.Empty);
             }
         }
 

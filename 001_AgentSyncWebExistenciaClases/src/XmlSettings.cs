@@ -175,7 +175,7 @@ namespace AgentSyncWebExistencia.Clases
             }
             catch (Exception e)
             {
-                Console.WriteLine(e.Message.ToString());
+                Console.WriteLine(e.Message);
                 return CustomDefaultValue;
             }
         }
@@ -215,7 +215,7 @@ namespace AgentSyncWebExistencia.Clases
             }
             catch (Exception e)
             {
-                Console.WriteLine(e.Message.ToString());
+                Console.WriteLine(e.Message);
                 Obj = Property.DefaultValue;
             }
 
@@ -246,7 +246,7 @@ namespace AgentSyncWebExistencia.Clases
             }
             catch (Exception e)
             {
-                Console.WriteLine(e.Message.ToString());
+                Console.WriteLine(e.Message);
                 return Property.DefaultValue;
             }
         }
