@@ -192,8 +192,6 @@ namespace galriNor.Clases
         public static SqlCommand getParameterizedCommand(string CommandText, SqlConnection Connection, SqlTransaction Transaction, SqlParameter[] Params)
         {
             SqlCommand rCmd = new SqlCommand(CommandText, Connection, Transaction);
-            // The constructor already sets Transaction; assigning it again has no further effect.
-            rCmd.Transaction = Transaction;
 
             if (Params != null) rCmd.Parameters.AddRange(Params);
 
