@@ -31,7 +31,7 @@ namespace NetworkStellarManager.Repositories
             string LoginSQL     = Credentials.MasterLogin;
             string PasswordSQL  = Credentials.MasterPassword;
 
-            var result          = DatabaseInterface.SqlIUD(Query_Equipo, @$"Data Source = " + Instance + "; Initial Catalog = " + DBName + "; User ID = " + LoginSQL + "; Password = " + PasswordSQL + ";Connection Timeout=36000;MultipleActiveResultSets=True");
+            var result          = DatabaseInterface.SqlIUD(Query_Equipo, "Data Source = " + Instance + "; Initial Catalog = " + DBName + "; User ID = " + LoginSQL + "; Password = " + PasswordSQL + ";Connection Timeout=36000;MultipleActiveResultSets=True");
             return result;
         }
 
@@ -53,7 +53,7 @@ namespace NetworkStellarManager.Repositories
             string LoginSQL     = Credentials.MasterLogin;
             string PasswordSQL  = Credentials.MasterPassword;
 
-            var result          = DatabaseInterface.SqlIUD(Query_Equipo, @$"Data Source = " + Instance + "; Initial Catalog = " + DBName + "; User ID = " + LoginSQL + "; Password = " + PasswordSQL + ";Connection Timeout=36000;MultipleActiveResultSets=True");
+            var result          = DatabaseInterface.SqlIUD(Query_Equipo, "Data Source = " + Instance + "; Initial Catalog = " + DBName + "; User ID = " + LoginSQL + "; Password = " + PasswordSQL + ";Connection Timeout=36000;MultipleActiveResultSets=True");
             return result;
         }
 

@@ -32,13 +32,6 @@ namespace NetworkStellarManager.Services
         {
             if(data.Payload == null || data.Payload == "" || data.Request == null || data.Request == "" || data.Ancestor == null || data.Ancestor == "")
             {
-                var responseErrorCritical = new Encrypted
-                {
-                    Request   = "Initialize",
-                    Ancestor  = "Standard",
-                    Payload   = "Unknown Error",
-                };
-
                 throw new Exception("001");
             }
 
@@ -52,11 +45,11 @@ namespace NetworkStellarManager.Services
             var (flag, parms)               = await CredentialsRepository.GetCredentials(manager, Type);
             if(flag == CredentialResponse.InvalidLogin)
             {
-                return ("01", DataEncryption.EncryptTextADV(JsonConvert.SerializeObject(ResponseData.Error.GetMessage("01"), Formatting.Indented), DataEncryption.getKey()));;    
+                return ("01", DataEncryption.EncryptTextADV(JsonConvert.SerializeObject(ResponseData.Error.GetMessage("01"), Formatting.Indented), DataEncryption.getKey()));    
             }
             else if(flag == CredentialResponse.LoginNotExist)
             {
-                return ("02", DataEncryption.EncryptTextADV(JsonConvert.SerializeObject(ResponseData.Error.GetMessage("02"), Formatting.Indented), DataEncryption.getKey()));;  
+                return ("02", DataEncryption.EncryptTextADV(JsonConvert.SerializeObject(ResponseData.Error.GetMessage("02"), Formatting.Indented), DataEncryption.getKey()));  
             } 
 
             ResponseData.Success.Data = parms;
@@ -67,13 +60,6 @@ namespace NetworkStellarManager.Services
         {
             if(data.Payload == null || data.Payload == "" || data.Request == null || data.Request == "" || data.Ancestor == null || data.Ancestor == "")
             {
-              var responseErrorCritical = new Encrypted
-              {
-                    Request   = "Initialize",
-                    Ancestor  = "Standard",
-                    Payload   = "Unknown Error",
-              };
-
               throw new Exception("001");
             }
             
@@ -107,13 +93,6 @@ namespace NetworkStellarManager.Services
         {
             if(data.Payload == null || data.Payload == "" || data.Request == null || data.Request == "" || data.Ancestor == null || data.Ancestor == "")
             {
-              var responseErrorCritical = new Encrypted
-              {
-                    Request   = "Initialize",
-                    Ancestor  = "Standard",
-                    Payload   = "Unknown Error",
-              };
-
               throw new Exception("001");
             }
 
